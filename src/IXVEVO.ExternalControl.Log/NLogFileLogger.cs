@@ -85,7 +85,7 @@ namespace IXVEVO.ExternalControl.Log
 
         public void WriteLog(string source, EventLevel logType, string message)
         {
-
+            WriteLog(logType, $"{source} - {message}");
         }
 
         public void WriteLog(EventLevel logType, string message)
