@@ -28,7 +28,7 @@ namespace IXVEVO.ExternalControl.Log.Tests
 
                 var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\IXVEVO\IXVEVO External Control",
                     "IXVEVO External Control.log ." + DateTime.Now.ToString("yyyyMMdd") + ".active");
-                Assert.EndsWith(" : Warn :warning", File.ReadAllLines(file).Where(line => line.Length > 0).Single());
+                Assert.EndsWith(" : Warn :warning", NLogFileLoggerTests.Lines(file).Single());
             }
             finally
             {

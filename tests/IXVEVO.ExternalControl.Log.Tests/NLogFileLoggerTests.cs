@@ -18,7 +18,7 @@ namespace IXVEVO.ExternalControl.Log.Tests
         private static string ActiveFile(string fileName) => Path.Combine(Folder, fileName + " ." + DateTime.Now.ToString("yyyyMMdd") + ".active");
 
         // The header, empty by default, stands as a blank first line.
-        private static string[] Lines(string fileName) => File.ReadAllLines(ActiveFile(fileName)).Where(line => line.Length > 0).ToArray();
+        internal static string[] Lines(string file) => File.ReadAllLines(file).Where(line => line.Length > 0).ToArray();
 
         [Fact]
         public void WritesEachLevelAtItsNLogLevelFromTheGivenOneUp()
@@ -39,7 +39,7 @@ namespace IXVEVO.ExternalControl.Log.Tests
                 logger.LogException("Main", new InvalidOperationException("bang"));
                 logger.Clean();
 
-                var lines = Lines("levels.log");
+                var lines = Lines(ActiveFile("levels.log"));
                 Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{4} : Fatal :critical$", lines[0]);
                 Assert.Equal(new[]
                 {
@@ -50,7 +50,7 @@ namespace IXVEVO.ExternalControl.Log.Tests
                 traceLogger = new NLogFileLogger(Folder, "trace.log", logLevel: EventLevel.LogAlways);
                 traceLogger.WriteLog(EventLevel.LogAlways, "always");
                 traceLogger.Clean();
-                Assert.EndsWith(" : Trace :always", Lines("trace.log").Single());
+                Assert.EndsWith(" : Trace :always", Lines(ActiveFile("trace.log")).Single());
             }
             finally
             {
