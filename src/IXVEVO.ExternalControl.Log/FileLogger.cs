@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.Tracing;
 using System.IO;
-using System.Threading.Tasks;
 
 namespace IXVEVO.ExternalControl.Log
 {
@@ -76,11 +75,14 @@ namespace IXVEVO.ExternalControl.Log
             LogEventListener.Instance.Dispose();
         }
 
-        private async void WriteToFile(string lines)
+        private static readonly object _writeLock = new object();
+
+        private void WriteToFile(string lines)
         {
+            lock (_writeLock)
             using (var writer = new StreamWriter(LogUtilities.CreatePath(_filePath, _fileName), true))
             {
-                await writer.WriteAsync(lines).ConfigureAwait(false);
+                writer.Write(lines);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace IXVEVO.ExternalControl.Log.Tests
@@ -32,6 +33,11 @@ namespace IXVEVO.ExternalControl.Log.Tests
             Assert.EndsWith(" : Error         System.InvalidOperationException: boom", lines[1]);
             var instanceFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\IXVEVO\IXVEVO External Control", "IXVEVO External Control.log");
             Assert.EndsWith(" : Verbose       app-wide", File.ReadAllLines(instanceFile).Single());
+
+            // Lines logged from several threads at once all reach the file, none overwritten.
+            ILogger busy = new FileLogger(Path.Combine(root, "busy"), "busy.log");
+            Parallel.For(0, 2000, i => busy.WriteLog("Thread", EventLevel.Verbose, "line " + i));
+            Assert.Equal(2000, File.ReadAllLines(Path.Combine(root, "busy", "busy.log")).Distinct().Count());
 
             logger.Clean();
             logger.WriteLog("Main", EventLevel.Critical, "after clean");
