@@ -15,7 +15,7 @@ namespace IXVEVO.ExternalControl.Log
             string filePath = LogUtilities.GetLogPath(); EventLevel logLevel; bool isLogEnabled = false;
             logLevel = EventLevel.LogAlways;
             // Checks registry for log level and if registry key does not exists sets log level to always
-            if (CheckKeyNameExistance(displaySerialNumber: Displays, keyName: RegLogLevel, LogRegPath))
+            if (CheckKeyNameExistance(subKeyName: AppKeyName, keyName: RegLogLevel, LogRegPath))
             {
                 isLogEnabled = true;
                 // Reads the log level from the reg key
@@ -36,7 +36,7 @@ namespace IXVEVO.ExternalControl.Log
         private const string LogLayout = @"${longdate} : ${level} :${message}";
 
         private const string LogRegPath = @"SOFTWARE\IXVEVO";
-        private const string Displays = "ExternalDisplayControl";
+        private const string AppKeyName = "ExternalDisplayControl";
         private const string RegLogLevel = "LogLevel";
         private const string AppRegPath = @"SOFTWARE\IXVEVO\ExternalDisplayControl";
 
@@ -151,12 +151,12 @@ namespace IXVEVO.ExternalControl.Log
         /// <summary>
         /// Checks the key name existance in the registry
         /// </summary>
-        private static bool CheckKeyNameExistance(string displaySerialNumber, string keyName, string regPath)
+        private static bool CheckKeyNameExistance(string subKeyName, string keyName, string regPath)
         {
             var isKeyExists = false;
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(regPath + "\\" + displaySerialNumber);
+                var key = Registry.CurrentUser.OpenSubKey(regPath + "\\" + subKeyName);
                 if (key != null && key.GetValueNames().Contains(keyName))
                 {
                     isKeyExists = true;
