@@ -12,16 +12,17 @@ namespace IXVEVO.ExternalControl.Log
     {
         private static Lazy<NLogFileLogger> nLogFileLoggerInstance = new Lazy<NLogFileLogger>(() =>
         {
-            string filePath = LogUtilities.GetLogPath(); EventLevel logLevel; bool isLogEnabled = false;
-            logLevel = EventLevel.LogAlways;
+            string filePath = LogUtilities.GetLogPath();
+            EventLevel logLevel = EventLevel.LogAlways;
+            bool isLogEnabled = false;
             // Checks registry for log level and if registry key does not exists sets log level to always
             if (CheckKeyNameExistance(subKeyName: AppKeyName, keyName: RegLogLevel, LogRegPath))
             {
                 isLogEnabled = true;
                 // Reads the log level from the reg key
-                var loglevel = ReadBaseKey(RegLogLevel, AppRegPath);
-                if (!string.IsNullOrEmpty(loglevel))
-                    _ = Enum.TryParse(loglevel, out logLevel);
+                var logLevelName = ReadBaseKey(RegLogLevel, AppRegPath);
+                if (!string.IsNullOrEmpty(logLevelName))
+                    _ = Enum.TryParse(logLevelName, out logLevel);
 
             }
 
@@ -47,7 +48,7 @@ namespace IXVEVO.ExternalControl.Log
         {
             var logConfiguration = new LoggingConfiguration();
 
-            var Target = new FileTarget
+            var target = new FileTarget
             {
                 Name = NameId,
                 NetworkWrites = true,
@@ -62,8 +63,8 @@ namespace IXVEVO.ExternalControl.Log
                 Header = header
             };
 
-            logConfiguration.AddTarget(NameId, Target);
-            logConfiguration.LoggingRules.Add(new LoggingRule(NameId, GetLogLevel(logLevel), Target));
+            logConfiguration.AddTarget(NameId, target);
+            logConfiguration.LoggingRules.Add(new LoggingRule(NameId, GetLogLevel(logLevel), target));
 
             LogManager.Configuration = logConfiguration;
             if (logEnable)
